@@ -12,6 +12,7 @@ namespace SetupAction
 		private System.ComponentModel.IContainer components;
 		public string softpath=string.Empty;
 		public string targetdir=string.Empty;
+		private bool afterinstalled=false;
 		public SetupInstaller()
 		{
 			// This call is required by the Designer.
@@ -19,6 +20,7 @@ namespace SetupAction
 		}
 		protected override void OnAfterInstall(IDictionary savedState)
 		{
+			afterinstalled=true;
 			// A failure to open the browser is ignored, so installation still completes.
 			try
 			{
@@ -61,6 +63,11 @@ namespace SetupAction
 			SaveReg(softpath,".tbookmark");
 
 			base.Install(stateSaver);
+			// Mono's Installer.Install raises no events: the after-install step starts here when it has not run.
+			if(!afterinstalled)
+			{
+				OnAfterInstall(stateSaver);
+			}
 		}
 
 		public void SaveReg(string Filename,string FileTypeName)

@@ -1,0 +1,77 @@
+using System;
+using System.Collections;
+using System.Configuration.Install;
+using System.IO;
+using Microsoft.Win32;
+using Xunit;
+
+namespace SetupAction
+{
+	public class SetupInstallerTests
+	{
+		static SetupInstallerTests()
+		{
+			// Mono keeps HKEY_CLASSES_ROOT in files under MONO_REGISTRY_PATH: never the machine's own.
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+		}
+
+		public SetupInstallerTests()
+		{
+			foreach(string key in new string[] {".txt", ".jar", ".umd", ".pdf", ".tbookmark", "RENVETRO Reader", "RENVETROReader", "stale"})
+			{
+				Registry.ClassesRoot.DeleteSubKeyTree(key, false);
+			}
+		}
+
+		static object Value(string key)
+		{
+			RegistryKey reg = Registry.ClassesRoot.OpenSubKey(key);
+			return reg == null ? null : reg.GetValue("");
+		}
+
+		static SetupInstaller Installer(params string[] pairs)
+		{
+			SetupInstaller installer = new SetupInstaller();
+			installer.Context = new InstallContext();
+			for(int i = 0; i < pairs.Length; i += 2)
+			{
+				installer.Context.Parameters[pairs[i]] = pairs[i+1];
+			}
+			return installer;
+		}
+
+		[Fact]
+		public void InstallAssociatesChosenTypesAndBookmark()
+		{
+			Installer("IsTXT", "1", "IsJAR", "0", "IsUMD", "1", "IsPDF", "1", "TargetDir", "/opt/My Reader/").Install(new Hashtable());
+			string command = "\"/opt/My Reader/RENVETRO Reader.exe\" \"%1\"";
+			Assert.Equal("RENVETRO Reader", Value(".txt"));
+			Assert.Equal("文本文档", Value("RENVETRO Reader"));
+			Assert.Equal(command, Value(@"RENVETRO Reader\shell\open\command"));
+			Assert.Equal("RENVETROReader", Value(".umd"));
+			Assert.Equal("RENVETROReader", Value(".pdf"));
+			Assert.Equal("RENVETROReader", Value(".tbookmark"));
+			Assert.Equal(command, Value(@"RENVETROReader\shell\open\command"));
+			Assert.Null(Registry.ClassesRoot.OpenSubKey(".jar"));
+		}
+
+		[Fact]
+		public void InstallWithoutAParameterThrowsBeforeAssociating()
+		{
+			SetupInstaller installer = Installer("IsTXT", "1", "IsJAR", "1", "IsUMD", "1", "IsPDF", "1");
+			Assert.Throws<NullReferenceException>(() => installer.Install(new Hashtable()));
+			Assert.Null(Registry.ClassesRoot.OpenSubKey(".txt"));
+			Assert.Null(Registry.ClassesRoot.OpenSubKey(".tbookmark"));
+		}
+
+		[Fact]
+		public void AfterInstallCompletesWithoutABrowser()
+		{
+			SetupInstaller installer = Installer("IsTXT", "0", "IsJAR", "0", "IsUMD", "0", "IsPDF", "0", "TargetDir", "/opt/Reader/");
+			bool raised = false;
+			installer.AfterInstall += (sender, e) => raised = true;
+			installer.Install(new Hashtable());
+			Assert.True(raised);
+		}
+	}
+}

@@ -82,7 +82,7 @@ namespace SetupAction
                 reg = reg.CreateSubKey("shell");
                 reg = reg.CreateSubKey("open");
                 reg = reg.CreateSubKey("command");
-                reg.SetValue("","\"" + softpath + "\" \"%1\"");
+                reg.SetValue("","\"" + Filename + "\" \"%1\"");
 
 				// The .txt branch points .txt at the ProgID "RENVETRO Reader", with a space; the
 				// other types use "RENVETROReader".

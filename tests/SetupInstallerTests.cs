@@ -73,5 +73,24 @@ namespace SetupAction
 			installer.Install(new Hashtable());
 			Assert.True(raised);
 		}
+
+		[Fact]
+		public void SaveRegWritesFilenameForTxtOnANewInstaller()
+		{
+			new SetupInstaller().SaveReg("/opt/Reader/app.exe", ".txt");
+			Assert.Equal("\"/opt/Reader/app.exe\" \"%1\"", Value(@"RENVETRO Reader\shell\open\command"));
+		}
+
+		[Fact]
+		public void SaveRegReplacesAnEarlierAssociation()
+		{
+			Registry.ClassesRoot.CreateSubKey(".pdf").SetValue("", "OtherReader");
+			Registry.ClassesRoot.CreateSubKey(@"RENVETROReader\stale");
+			Registry.ClassesRoot.CreateSubKey(@"RENVETROReader\shell\open\command").SetValue("", "old");
+			new SetupInstaller().SaveReg("/new/app.exe", ".pdf");
+			Assert.Equal("RENVETROReader", Value(".pdf"));
+			Assert.Equal(new string[] {"shell"}, Registry.ClassesRoot.OpenSubKey("RENVETROReader").GetSubKeyNames());
+			Assert.Equal("\"/new/app.exe\" \"%1\"", Value(@"RENVETROReader\shell\open\command"));
+		}
 	}
 }

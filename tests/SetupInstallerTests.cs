@@ -17,7 +17,7 @@ namespace SetupAction
 
 		public SetupInstallerTests()
 		{
-			foreach(string key in new string[] {".txt", ".jar", ".umd", ".pdf", ".tbookmark", "RENVETRO Reader", "RENVETROReader", "stale"})
+			foreach(string key in new string[] {".txt", ".jar", ".umd", ".pdf", ".tbookmark", "RENVETRO Reader", "RENVETROReader"})
 			{
 				Registry.ClassesRoot.DeleteSubKeyTree(key, false);
 			}

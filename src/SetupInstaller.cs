@@ -79,15 +79,16 @@ namespace SetupAction
 
 				RegistryKey reg = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(ExeName);
                 reg.SetValue("",Description);
-                reg = reg.CreateSubKey("shell");
-                reg = reg.CreateSubKey("open");
-                reg = reg.CreateSubKey("command");
+                reg = CloseParent(reg,reg.CreateSubKey("shell"));
+                reg = CloseParent(reg,reg.CreateSubKey("open"));
+                reg = CloseParent(reg,reg.CreateSubKey("command"));
                 reg.SetValue("","\"" + Filename + "\" \"%1\"");
 
 				// The .txt branch points .txt at the ProgID "RENVETRO Reader", with a space; the
 				// other types use "RENVETROReader".
-				reg= Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(@FileTypeName);
+				reg= CloseParent(reg,Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(@FileTypeName));
 				reg.SetValue("","RENVETRO Reader");
+				reg.Close();
 			}
 			else
 			{
@@ -99,32 +100,43 @@ namespace SetupAction
 				}
 				else
 				{
-					reg.CreateSubKey(FileTypeName);
+					reg.CreateSubKey(FileTypeName).Close();
 					regitem = reg.OpenSubKey(FileTypeName, true);
 					regitem.SetValue("", "RENVETROReader");
 				}
+				regitem.Close();
 
 				RegistryKey reg2 = reg.OpenSubKey("RENVETROReader", true);
 				if (reg2 != null)
 				{
 					// Any existing RENVETROReader key is removed first, so each call rebuilds its
 					// shell\open\command tree from scratch.
+					reg2.Close();
 					reg.DeleteSubKeyTree("RENVETROReader");
 				}
 				// 执行关联
-				reg.CreateSubKey("RENVETROReader");
+				reg.CreateSubKey("RENVETROReader").Close();
 				reg2 = reg.OpenSubKey("RENVETROReader", true);
-				reg2.CreateSubKey("shell");
-				reg2 = reg2.OpenSubKey("shell", true);
-				reg2.CreateSubKey("open");
-				reg2 = reg2.OpenSubKey("open", true);
-				reg2.CreateSubKey("command");
-				reg2 = reg2.OpenSubKey("command", true);
+				reg2.CreateSubKey("shell").Close();
+				reg2 = CloseParent(reg2,reg2.OpenSubKey("shell", true));
+				reg2.CreateSubKey("open").Close();
+				reg2 = CloseParent(reg2,reg2.OpenSubKey("open", true));
+				reg2.CreateSubKey("command").Close();
+				reg2 = CloseParent(reg2,reg2.OpenSubKey("command", true));
 				// The quotes keep paths with spaces intact, and %1 receives the opened file's
 				// path.
 				string Filepath = "\"" + Filename + "\" \"%1\"";
 				reg2.SetValue("", Filepath);
+				reg2.Close();
+				reg.Close();
 			}
+		}
+
+		// Closes a key once the key opened under it is in hand, and hands that one on.
+		private static RegistryKey CloseParent(RegistryKey parent,RegistryKey child)
+		{
+			parent.Close();
+			return child;
 		}
 
 		/// <summary>

@@ -86,7 +86,7 @@ namespace SetupAction
 
 				// The .txt branch points .txt at the ProgID "RENVETRO Reader", with a space; the
 				// other types use "RENVETROReader".
-				reg= CloseParent(reg,Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(@FileTypeName));
+				reg= CloseParent(reg,Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(FileTypeName));
 				reg.SetValue("","RENVETRO Reader");
 				reg.Close();
 			}
